@@ -8,7 +8,7 @@ using Xunit;
 public class ProgramTests
 {
     static readonly string Stub = typeof(EngineStub.Widget).Assembly.Location;
-    static readonly string Names = "Widget\nOld\nWidgets\nPair<TFirst, TSecond>\nPairs\n";
+    const string Names = "Widget\nOld\nWidgets\nPair<TFirst, TSecond>\nPairs\n";
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
 
     (int, string, string) Run(params string[] args)
