@@ -100,8 +100,8 @@ namespace ApiUpdater.MovedFromOptimizer
                         if (collectedNames.Add(oldTypeName))
                             outputFile.WriteLine(oldTypeName);
                         // A namespace "A.B.C" writes the parts "A", "B" and "C" as separate lines,
-                        // sharing the duplicate check with type names.
-                        foreach (var part in oldNamespace.Split('.'))
+                        // sharing the duplicate check with type names; a null namespace writes none.
+                        foreach (var part in oldNamespace?.Split('.') ?? Array.Empty<string>())
                         {
                             if (collectedNames.Add(part))
                                 outputFile.WriteLine(part);

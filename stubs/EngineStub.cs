@@ -18,6 +18,9 @@ namespace EngineStub
     [MovedFrom(true, "Old.Pairs")]
     public class Pair<TFirst, TSecond> { }
 
+    [MovedFrom(true, null)]
+    public class Renamed { }
+
     [MovedFrom(false, "Kept")]
     public class Kept { }
 }

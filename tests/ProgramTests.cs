@@ -8,7 +8,7 @@ using Xunit;
 public class ProgramTests
 {
     static readonly string Stub = typeof(EngineStub.Widget).Assembly.Location;
-    const string Names = "Widget\nOld\nWidgets\nPair<TFirst, TSecond>\nPairs\n";
+    const string Names = "Widget\nOld\nWidgets\nPair<TFirst, TSecond>\nPairs\nRenamed\n";
     readonly string dir = Directory.CreateTempSubdirectory().FullName;
 
     (int, string, string) Run(params string[] args)
@@ -60,7 +60,7 @@ public class ProgramTests
             Environment.SetEnvironmentVariable("MovedFromOptimizer_LOG_LEVEL", level);
             var console = Run(Stub).Item3;
             if (logs)
-                Assert.Matches($"^Processing {Regex.Escape(Stub)}\nFound 2 types in \\d+ms.\n$", console);
+                Assert.Matches($"^Processing {Regex.Escape(Stub)}\nFound 3 types in \\d+ms.\n$", console);
             else
                 Assert.Empty(console);
         }
