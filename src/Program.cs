@@ -37,7 +37,7 @@ namespace ApiUpdater.MovedFromOptimizer
 
             var logger = Utils.ConsoleListenerWithLogLevelFromEnvironmentVarFor("MovedFromOptimizer");
 
-            using (var oOut = File.CreateText(args[0]))
+            using (var outputFile = File.CreateText(args[0]))
             {
                 var toProcess = args.Skip(1).SelectMany(Resolve).ToArray();
 
@@ -47,9 +47,9 @@ namespace ApiUpdater.MovedFromOptimizer
                     // Anything not ending in "dll" is treated as an earlier output file and copied
                     // verbatim, without the duplicate check.
                     if (assemblyPath.EndsWith("dll"))
-                        CollectMovedFromTypeNamesFromAssembly(assemblyPath, oOut, logger);
+                        CollectMovedFromTypeNamesFromAssembly(assemblyPath, outputFile, logger);
                     else
-                        CollectMovedFromTypeNamesFromPreviouslyWrittenOutputFile(assemblyPath, oOut);
+                        CollectMovedFromTypeNamesFromPreviouslyWrittenOutputFile(assemblyPath, outputFile);
                 }
             }
 
