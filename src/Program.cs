@@ -75,8 +75,7 @@ namespace ApiUpdater.MovedFromOptimizer
 
         private static void CollectMovedFromTypeNamesFromPreviouslyWrittenOutputFile(string arg, StreamWriter outputFile)
         {
-            var text = File.ReadAllText(arg);
-            outputFile.Write(text);
+            outputFile.Write(File.ReadAllText(arg));
         }
 
         private static void CollectMovedFromTypeNamesFromAssembly(string assemblyPath, StreamWriter outputFile, IAPIUpdaterListener logger)
